@@ -93,7 +93,7 @@ public class DebugController : MonoBehaviour
 
     private void AddNewCoins()
     {
-        ZPlayerPrefs.SetInt("BralerelBalance", ZPlayerPrefs.GetInt("BralerelBalance") + 55);
+        GameData.LymBalance += 55;
 
     }
 

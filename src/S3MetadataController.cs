@@ -182,8 +182,8 @@ public class S3MetadataController : Singleton<S3MetadataController>
 
             {"LocalTime", saveData.LocalTime },
             {"SquatCount", saveData.SquatCount },
-            {"AttemptInSession", AttemptInSession },
-            {"AttemptInLifetime", AttemptInLifetime },
+            {"AttemptInSession", saveData.AttemptInSession },
+            {"AttemptInLifetime", saveData.AttemptInLifetime },
 
             {"IP", saveData.IP },
             {"DeviceID", saveData.DeviceID },

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PoseNet;
+using static PoseNet;
 
     /// <summary>
     /// Drives the squat state machine: wholeBody, then targetParts, then the rest, going, down,

@@ -20,6 +20,7 @@ public class TimeController : Singleton<TimeController>
     static bool isUsingServerTime = false;
     static float nextAutoSaveTime = 0;
 
+    [SerializeField]
     string[] serverTimeURLs = new string[]
     {
         "https://www.microsoft.com",

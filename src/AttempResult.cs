@@ -1,0 +1,6 @@
+public enum AttempResult
+{
+    Start,
+    Win,
+    Fail
+}

@@ -1,0 +1,7 @@
+public enum CameraDeniedPageAction
+{
+    Back,
+    Quit,
+    RightButton,
+    WrongButton
+}

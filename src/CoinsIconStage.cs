@@ -1,0 +1,6 @@
+public enum CoinsIconStage
+{
+    off,
+    on,
+    update
+}

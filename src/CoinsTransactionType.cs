@@ -1,0 +1,7 @@
+public enum CoinsTransactionType
+{
+    SquatReward,
+    ShareReward,
+    CashOut,
+    OldCoinConvers
+}

@@ -1,0 +1,6 @@
+public enum PermissionStatus
+{
+    Undetermined,
+    Granted,
+    Denied
+}
