@@ -138,7 +138,8 @@ namespace Host
             {
                 text.AppendLine("AppStage: " + GameSetting.Instance.AppStage);
                 Animator character = GameSetting.Instance.CharacterAnimator;
-                text.AppendLine("character: " + character.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+                float turn = character.transform.localEulerAngles.y;
+                text.AppendLine("character: " + character.GetCurrentAnimatorClipInfo(0)[0].clip.name + (turn != 0f ? " turned " + Number(turn) : ""));
                 GameSceneHandler scene = GameSetting.Instance.GameSceneHandler;
                 text.AppendLine("balloon: " + (scene.SuccessedBall.gameObject.activeSelf ? "popped" : "scale " + Number(scene.NormalBall.localScale.x)));
             }
@@ -147,22 +148,27 @@ namespace Host
             return text.ToString();
         }
 
-        static void Describe(GameObject go, int depth, StringBuilder text)
+        /// <summary>Writes the object if it or an active object under it is a UI object; false when nothing was written.</summary>
+        static bool Describe(GameObject go, int depth, StringBuilder text)
         {
-            text.Append(' ', depth * 2).Append(go.name);
-            if (go.GetComponent<Text>() is Text label) text.Append(" \"").Append(label.text).Append('"');
-            if (go.GetComponent<InputField>() is InputField input) text.Append(" input \"").Append(input.text).Append('"');
-            if (go.GetComponent<Slider>() is Slider slider) text.Append(" slider ").Append(Number(slider.value));
-            if (go.GetComponent<Toggle>() is Toggle toggle) text.Append(" toggle ").Append(toggle.isOn ? "on" : "off");
-            if (go.GetComponent<Button>() is Button button) text.Append(button.interactable ? " [button]" : " [button, disabled]");
+            var line = new StringBuilder();
+            if (go.GetComponent<Text>() is Text label) line.Append(" \"").Append(label.text).Append('"');
+            if (go.GetComponent<InputField>() is InputField input) line.Append(" input \"").Append(input.text).Append('"');
+            if (go.GetComponent<Slider>() is Slider slider) line.Append(" slider ").Append(Number(slider.value));
+            if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(" toggle ").Append(toggle.isOn ? "on" : "off");
+            if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, disabled]");
             if (go.GetComponent<Image>() is Image image)
             {
-                if (image.fillAmount != 1f) text.Append(" fill ").Append(Number(image.fillAmount));
-                if (image.sprite != null) text.Append(" sprite ").Append(image.sprite.name);
+                if (!(go.GetComponent<Button>() is Button)) line.Append(" [image]");
+                if (image.fillAmount != 1f) line.Append(" fill ").Append(Number(image.fillAmount));
+                if (image.sprite != null) line.Append(" sprite ").Append(image.sprite.name);
             }
-            text.AppendLine();
+            var children = new StringBuilder();
             foreach (Transform child in go.transform)
-                if (child.gameObject.activeInHierarchy) Describe(child.gameObject, depth + 1, text);
+                if (child.gameObject.activeInHierarchy) Describe(child.gameObject, depth + 1, children);
+            if (line.Length == 0 && children.Length == 0) return false;
+            text.Append(' ', depth * 2).Append(go.name).Append(line).AppendLine().Append(children);
+            return true;
         }
 
         static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);

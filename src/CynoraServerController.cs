@@ -86,9 +86,9 @@ public class CynoraServerController : Singleton<CynoraServerController>
     void RemoveQueuedTransactionRequest(TransactionInfo transactionInfo)
     {
         List<TransactionInfo> requestList = LoadTransactionQueue();
-        // Entries are matched by requestTime only, so if two share it, the first is removed. With
-        // no match, Find gives null and nothing is removed.
-        requestList.Remove(requestList.Find(x => x.requestTime == transactionInfo.requestTime));
+        // Entries are matched by requestTime only, to the second as the queue stores it, so if two
+        // share it, the first is removed. With no match, Find gives null and nothing is removed.
+        requestList.Remove(requestList.Find(x => x.requestTime.ToString(TIME_FORMAT) == transactionInfo.requestTime.ToString(TIME_FORMAT)));
 
         SaveTransactionQueue(requestList);
     }
