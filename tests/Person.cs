@@ -24,7 +24,7 @@ namespace Tests
 
         public static IEnumerable<string> Stand(int frames, float centreX = 320) => Enumerable.Repeat(Frame(0, centreX), frames);
 
-        /// <summary>Down over 12 frames to the depth (shoulders 70 px down is the whole way), hold, up, rest.</summary>
+        /// <summary>Down over 12 frames to the depth (the shoulders 73.5 px down is the whole way), hold, up, rest.</summary>
         public static IEnumerable<string> Squat(float depth) =>
             Enumerable.Range(1, 12).Select(i => Frame(depth * i / 12))
                 .Concat(Enumerable.Repeat(Frame(depth), 4))

@@ -134,5 +134,63 @@ namespace Tests
             Assert.Contains("settingAllowShareData toggle off", Screens(next)[0]);
             Assert.Contains("settingSFXSlider slider 0.5", Screens(next)[0]);
         }
+
+        [Fact]
+        public void BonusCardShowsRewardsStreakAndTodaysRing()
+        {
+            string output = Run("wait 4\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\n", Scripts.WonSave());
+            string card = Screens(output)[0];
+            Assert.Equal(25, Count(card, "coinTitle"));
+            Assert.Contains("slot1 [image] sprite DoneIcon\n          coinTitle \"1\"\n          coinText \"x1\"\n          ringFill [image] fill 0.17", card);
+            Assert.Contains("slot2 [image] sprite NotDoneIcon\n          coinTitle \"2\"\n          coinText \"x1\"\n          ringFill [image] fill 0\n", card);
+            Assert.Contains("coinTitle \"5\"\n          coinText \"x5\"", card);
+            Assert.Contains("coinTitle \"25\"\n          coinText \"x10\"", card);
+            Assert.Contains("DaysText \"0 day streak\"", card);
+
+            string first = Run("wait 4\nclick homeViewStart\nclick demoSkipButton\nclick BackButton\nwait 1\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\nclick popupOkButton\nwait 1\nscreen\n");
+            Assert.Contains("popupTitle \"Streak missed\"", Screens(first)[0]);
+            Assert.Contains("popupDetail \"You missed a day.", Screens(first)[0]);
+            Assert.DoesNotContain("popupTitle", Screens(first)[1]);
+        }
+
+        [Fact]
+        public void PauseStopsGameTimeResumesAndQuitsHome()
+        {
+            string output = Run(Scripts.ToDetection + Scripts.DebugRound(0) + "wait 1\nclick gameViewPauseButton\nscreen\nwait 3\nscreen\n"
+                + "click pauseScreenResumeButton\nwait 3\nscreen\nclick gameViewPauseButton\nclick pauseScreenQuitButton\nwait 1\nscreen\n", Scripts.WonSave());
+            var screens = Screens(output);
+            string timer = System.Text.RegularExpressions.Regex.Match(screens[0], "timerText \"[^\"]*\"").Value;
+            Assert.Contains("pauseScreenResumeButton [button]", screens[0]);
+            Assert.Contains(timer, screens[1]);
+            Assert.DoesNotContain("pauseScreenResumeButton", screens[2]);
+            Assert.DoesNotContain(timer, screens[2]);
+            Assert.Contains("AppStage: homeView", screens[3]);
+        }
+
+        [Fact]
+        public void DebugPanelButtonsPerStageCoinsCrashLanguageAndClearSave()
+        {
+            string save = Scripts.WonSave();
+            string output = Run("wait 4\nclick debugToggle\nscreen\nclick addNewCoin\nclick crash\nclick language_ct\n" + Menu + "click menu_settingView\nwait 1\nscreen\n"
+                + "click language_cs\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\nclick language_en\n" + Menu + "click menu_homeView\nwait 1\nclick homeViewStart\nwait 1\nscreen\n"
+                + "click detectionViewDone\nwait 1\nscreen\n", save);
+            var screens = Screens(output);
+            Assert.Contains("clearSave [button]", screens[0]);
+            Assert.DoesNotContain("gameViewSquat", screens[0]);
+            Assert.Contains("Exception: ArgumentOutOfRangeException", output);
+            Assert.Contains("settingPolicyLink [button]\n        Label \"私隱政策\"", screens[1]);
+            Assert.Contains("bonusCardBalance \"56\"", screens[2]);
+            Assert.Contains("DaysText \"连续 0 天\"", screens[2]);
+            Assert.Contains("detectionViewDone [button]", screens[3]);
+            Assert.DoesNotContain("clearSave", screens[3]);
+            Assert.Contains("gameViewSquat [button]", screens[4]);
+
+            string cleared = Run("wait 4\nclick debugToggle\nclick clearSave\nclick addOldCoin\nquit\n", save);
+            Assert.DoesNotContain("\nException: ", cleared);
+            string next = Run("wait 1\nscreen\nwait 5\nscreen\n", save);
+            Assert.Contains("greetingText \"Hi, I am Kat!\"", Screens(next)[0]);
+            Assert.Contains("oldBalance \"55\"", Screens(next)[1]);
+            Assert.Contains("newBalance \"6\"", Screens(next)[1]);
+        }
     }
 }

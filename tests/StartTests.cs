@@ -8,7 +8,7 @@ namespace Tests
         [Fact]
         public void TitleGreetsThenHomeShowsEnergyAndBalance()
         {
-            string output = Run("wait 1\nscreen\nwait 3\nscreen\n");
+            string output = Run("wait 1\nscreen\nwait 5\nscreen\n");
             var screens = Screens(output);
             Assert.Contains("AppStage: titlesScreen", screens[0]);
             Assert.Contains("greetingText \"Hi, I am Kat!\"", screens[0]);
