@@ -242,6 +242,7 @@ namespace Host
             Set(screen, "startWithNoEnergy", MakeButton(noEnergy, "startWithNoEnergy", "txt_start_without_energy"));
             Button noEnergyClose = MakeButton(noEnergy, "noEnergyClose", "txt_close");
             noEnergyClose.onClick.AddPersistentListener(() => noEnergy.gameObject.SetActive(false));
+            Set(screen, "noEnergyButStartPopUp", noEnergy);
 
             GameObject prompt = Obj("cynoraPrompt", t, false);
             var conversion = prompt.AddComponent<IntroConversionScreen>();
