@@ -264,27 +264,21 @@ namespace Host
 
         static void BuildCamSetup(CamSetupScreen screen)
         {
-            Transform t = screen.transform;
-            Set(screen, "BackButton", MakeButton(t, "BackButton", "txt_back"));
+            Transform t = BuildSetupSteps(screen, "txt_start");
             Transform access = Obj("CameraAccess", t, false).transform;
             Loc(access, "accessText", "txt_camsetup_access");
             Set(screen, "EnableCameraButton", MakeButton(access, "EnableCameraButton", "txt_enable_camera"));
             Transform denied = Obj("DenyAnimate", t, false).transform;
             Loc(denied, "deniedText", "txt_camsetup_denied");
             Set(screen, "WrongButton", MakeButton(denied, "WrongButton", "txt_camsetup_wrong"));
-            Transform step1 = Obj("Step1", t, false).transform;
-            Loc(step1, "step1Text", "txt_camsetup_step1");
-            Set(screen, "NextButton", MakeButton(step1, "NextButton", "txt_next"));
-            Transform step2 = Obj("Step2", t, false).transform;
-            Loc(step2, "step2Text", "txt_camsetup_step2");
-            Set(screen, "StartButton", MakeButton(step2, "StartButton", "txt_start"));
             Set(screen, "CameraAccess", access);
             Set(screen, "DenyAnimate", denied);
-            Set(screen, "Step1", step1);
-            Set(screen, "Step2", step2);
         }
 
-        static void BuildReplayCamSetup(ReplayCamSetupScreen screen)
+        static void BuildReplayCamSetup(ReplayCamSetupScreen screen) => BuildSetupSteps(screen, "txt_done");
+
+        /// <summary>The back button and the two setup steps both camera setup screens hold.</summary>
+        static Transform BuildSetupSteps(UIScreen screen, string startKey)
         {
             Transform t = screen.transform;
             Set(screen, "BackButton", MakeButton(t, "BackButton", "txt_back"));
@@ -293,9 +287,10 @@ namespace Host
             Set(screen, "NextButton", MakeButton(step1, "NextButton", "txt_next"));
             Transform step2 = Obj("Step2", t, false).transform;
             Loc(step2, "step2Text", "txt_camsetup_step2");
-            Set(screen, "StartButton", MakeButton(step2, "StartButton", "txt_done"));
+            Set(screen, "StartButton", MakeButton(step2, "StartButton", startKey));
             Set(screen, "Step1", step1);
             Set(screen, "Step2", step2);
+            return t;
         }
 
         static void BuildDetectionView(DetectionViewScreen screen)

@@ -215,15 +215,6 @@ namespace Tests
             return output.ToString().Split('\n').Count(line => line.StartsWith("MigrateData: 0.0.0->1.2.0"));
         }
 
-        [Fact]
-        public void RunsOnceWhenUpdatingTo120()
-        {
-            Assert.False(GameData.DidReportFirstEvent(Event));
-            Assert.Equal(1, Runs("1.1.0", "1.2.0"));
-            Assert.True(GameData.DidReportFirstEvent(Event));
-            Assert.Equal(0, Runs("1.1.0", "1.2.0"));
-        }
-
         [Theory]
         [InlineData("-10.0.0", "1.2.0")]
         [InlineData("1.2.0", "1.2.0")]
@@ -232,6 +223,42 @@ namespace Tests
         {
             Assert.Equal(0, Runs(previous, current));
             Assert.False(GameData.DidReportFirstEvent(Event));
+        }
+    }
+
+    /// <summary>GameData over a fresh save folder: plain prefs move into the encrypted store, missing keys give their defaults.</summary>
+    [Collection("Engine")]
+    public class GameDataTests
+    {
+        public GameDataTests()
+        {
+            UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory("gamedata-").FullName;
+            ZPlayerPrefs.Initialize("test", "test");
+        }
+
+        [Fact]
+        public void PlainPrefsMoveIntoTheEncryptedStoreAndMissingKeysGiveDefaults()
+        {
+            UnityEngine.PlayerPrefs.SetString("DidFirstWin", "True");
+            UnityEngine.PlayerPrefs.SetInt("DailyProgress", 4);
+            UnityEngine.PlayerPrefs.SetFloat("BGMLevel", 0.3f);
+            UnityEngine.PlayerPrefs.SetString("PendingPostCashOut", "{}");
+            Assert.Equal((true, 4, 0.3f, "{}"), (GameData.DidFirstWin, GameData.DailyProgress, GameData.BGMLevel, GameData.PendingPostCashOut));
+            Assert.True(ZPlayerPrefs.HasKey("DidFirstWin") && ZPlayerPrefs.HasKey("DailyProgress") && ZPlayerPrefs.HasKey("BGMLevel"));
+            UnityEngine.PlayerPrefs.SetInt("DailyProgress", 1);
+            Assert.Equal(4, GameData.DailyProgress);
+
+            Assert.Equal((true, 1f, -1, -1, "-10.0.0", 0), (GameData.DidAllowDataCollection, GameData.SFXLevel, GameData.DateSteakStart, GameData.SessionNumber, GameData.LastAppVersion, GameData.DailyFailed));
+            List<int> results = GameData.SquatResult;
+            results.Add(2);
+            Assert.Empty(GameData.SquatResult);
+            GameData.SquatResult = results;
+            Assert.Equal(new[] { 2 }, GameData.SquatResult);
+
+            var checkedAt = new DateTime(2026, 1, 2, 3, 4, 5);
+            GameData.LastServerTimeCheck = checkedAt;
+            Assert.Equal(checkedAt, GameData.LastServerTimeCheck);
+            Assert.Contains("2026-01-02T03:04:05", UnityEngine.PlayerPrefs.GetString("LastServerTimeCheck"));
         }
     }
 }

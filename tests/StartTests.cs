@@ -13,7 +13,7 @@ namespace Tests
             Assert.Contains("AppStage: titlesScreen", screens[0]);
             Assert.Contains("greetingText \"Hi, I am Kat!\"", screens[0]);
             Assert.Contains("sound: Hi_Kat", output);
-            Assert.Contains("server: POST /profile {\"RequestTime\"", output);
+            Assert.Matches("server: POST /profile \\{\"RequestTime\":\"\\d{4}-\\d\\d-\\d\\d \\d\\d-\\d\\d-\\d\\d\",\"DeviceID\":\"[0-9a-f]{32}\",\"LymAmount\":0\\}", output);
             Assert.Contains("AppStage: homeView", screens[1]);
             Assert.Contains("homeViewEnergyCount \"3\"", screens[1]);
             Assert.Contains("homeViewEnergyTimeFull \"Full\"", screens[1]);

@@ -1,5 +1,5 @@
 // Replacement for "Amazon S3 for Unity" (AWS SDK for Unity), namespace Amazon.S3: the client, its
-// interface, the canned ACL and the exception. A bucket is a folder under RootFolder; an object is
+// interface, the canned ACL and the exception. A bucket is a folder under <persistentDataPath>/s3; an object is
 // a file in it, with its metadata beside it in "<key>.metadata.json". Each callback comes on the
 // next frame of the player loop.
 using System;
@@ -48,12 +48,6 @@ namespace Amazon.S3
         private const string MetadataSuffix = ".metadata.json";
 
         /// <summary>
-        /// Host setting: the folder that holds the buckets. Null means
-        /// "&lt;persistentDataPath&gt;/s3".
-        /// </summary>
-        public static string RootFolder { get; set; }
-
-        /// <summary>
         /// The credentials and region are taken and not used: everything stays on this machine.
         /// </summary>
         public AmazonS3Client(string awsAccessKeyId, string awsSecretAccessKey, RegionEndpoint region)
@@ -62,7 +56,7 @@ namespace Amazon.S3
 
         private static string Root
         {
-            get { return RootFolder ?? Path.Combine(Application.persistentDataPath, "s3"); }
+            get { return Path.Combine(Application.persistentDataPath, "s3"); }
         }
 
         public void ListBucketsAsync(ListBucketsRequest request, AmazonServiceCallback<ListBucketsRequest, ListBucketsResponse> callback)
