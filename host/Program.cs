@@ -54,7 +54,7 @@ namespace Host
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 Console.WriteLine("> " + line);
                 try { Run(line); }
-                catch (Exception e) when (!(e is OutOfMemoryException)) { Console.WriteLine("host: " + e.Message); }
+                catch (Exception e) { Console.WriteLine("host: " + e.Message); }
             }
             Engine.Quit();
             ownServer?.Dispose();
@@ -85,7 +85,8 @@ namespace Host
         {
             foreach (GameObject go in Engine.AllObjects)
             {
-                if (!go.activeInHierarchy || !PathOf(go).EndsWith(path) || !(PathOf(go) == path || PathOf(go).EndsWith("/" + path))) continue;
+                string goPath = PathOf(go);
+                if (!go.activeInHierarchy || (goPath != path && !goPath.EndsWith("/" + path))) continue;
                 T component = go.GetComponent<T>();
                 if (component != null) return component;
             }

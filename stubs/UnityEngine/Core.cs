@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float frameTime)
@@ -21,7 +20,6 @@ namespace UnityEngine
             deltaTime = frameTime * timeScale;
             time += deltaTime;
             unscaledTime += frameTime;
-            frameCount++;
         }
     }
 

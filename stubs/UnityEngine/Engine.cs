@@ -46,7 +46,6 @@ namespace UnityEngine
 
         /// <summary>Registers the code that builds a scene, as a scene file would hold it.</summary>
         public static void RegisterScene(string sceneName, Action build) => sceneBuilders[sceneName] = build;
-        public static bool HasScene(string sceneName) => sceneBuilders.ContainsKey(sceneName);
 
         /// <summary>Runs an action at the start of the next frame, on the game's thread.</summary>
         public static void RunNextFrame(Action action) { lock (nextFrame) nextFrame.Add(action); }
@@ -254,7 +253,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay) => invokes.Add((owner, method, Time.time + delay));
         internal static void CancelInvokes(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == (object)owner);
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == (object)owner && i.method == method);
 
         #endregion
 
