@@ -42,17 +42,20 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutALocalNetworkTheRecordingWaitsForTheNextStart()
+        public void WithoutALocalNetworkRecordingsWaitForTheNextStartWithTheirOwnMetadata()
         {
             string save = Scripts.WonSave();
             string offline = Run(Round, save, "--network", "none");
             Assert.Contains("Post until wifi, current status - NotReachable", offline);
-            Assert.Single(Directory.GetFiles(Path.Combine(save, "recordings")));
+            Run(Round, save, "--network", "none");
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(save, "recordings")).Length);
             string next = Run("wait 2\n", save);
             Assert.Contains("Resume Post", next);
-            Assert.Contains("posted to bucket squat-challenge", next);
+            Assert.Equal(2, Count(next, "posted to bucket squat-challenge"));
             Assert.Empty(Directory.GetFiles(Path.Combine(save, "recordings")));
-            Assert.Single(Directory.GetFiles(Path.Combine(save, "s3", "squat-challenge"), "*.mp4"));
+            var attempts = Directory.GetFiles(Path.Combine(save, "s3", "squat-challenge"), "*.json").Select(File.ReadAllText)
+                .Select(m => System.Text.RegularExpressions.Regex.Match(m, "\"AttemptInLifetime\": \"(\\d+)\"").Groups[1].Value).OrderBy(a => a);
+            Assert.Equal(new[] { "2", "3" }, attempts);
         }
 
         [Fact]
