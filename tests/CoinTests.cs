@@ -7,7 +7,6 @@ namespace Tests
 {
     public class CoinTests
     {
-        const string Menu = "click menuSwitch\nwait 0.5\n";
         const string DeadServer = "http://127.0.0.1:9";
         const string WaitForRetry = "wait 35\n";
 
@@ -47,7 +46,7 @@ namespace Tests
         [Fact]
         public void ANewDayStoresYesterdaysProgressOrClearsAMissedStreak()
         {
-            string bonus = "wait 4\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\n";
+            string bonus = "wait 4\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\n";
             string kept = Run(bonus, SaveEdit.Yesterday(Scripts.WonSave(), 8, 2));
             string card = Screens(kept)[0];
             Assert.Contains("analytics: streak_count counts=2", kept);
@@ -66,7 +65,7 @@ namespace Tests
         public void WalletCashOutTakesCoinsPostsItAndShowsTheServersAnswer()
         {
             string save = Scripts.WonSave();
-            string wallet = "wait 4\nclick debugToggle\nclick addNewCoin\n" + Menu + "click menu_walletView\nwait 1\nset emailInput kat@example.com\nset walletAddressInput 0xKAT\n";
+            string wallet = "wait 4\nclick debugToggle\nclick addNewCoin\n" + Scripts.Menu + "click menu_walletView\nwait 1\nset emailInput kat@example.com\nset walletAddressInput 0xKAT\n";
             string output = Run(wallet + "set amountInput 1000\nclick cashOutButton\nclick confirmButton\nclick closeButton\nset amountInput 12.5\nclick cashOutButton\nclick confirmButton\nclick closeButton\n"
                 + "set amountInput 20\nclick cashOutButton\nscreen\nclick confirmButton\nwait 1\nscreen\nclick closeButton\nwait 0.5\nscreen\n", save);
             var screens = Screens(output);

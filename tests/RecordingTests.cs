@@ -7,7 +7,6 @@ namespace Tests
 {
     public class RecordingTests
     {
-        const string Menu = "click menuSwitch\nwait 0.5\n";
         static readonly string Round = Scripts.ToDetection + Scripts.DebugWin;
 
         [Fact]
@@ -31,7 +30,7 @@ namespace Tests
         [Fact]
         public void NothingIsRecordedWithoutDataCollectionOrOnALowMemoryDevice()
         {
-            string off = Run("wait 4\n" + Menu + "click menu_settingView\nwait 1\nset settingAllowShareData off\n" + Menu + "click menu_homeView\nwait 1\n"
+            string off = Run("wait 4\n" + Scripts.Menu + "click menu_settingView\nwait 1\nset settingAllowShareData off\n" + Scripts.Menu + "click menu_homeView\nwait 1\n"
                 + "click debugToggle\nclick homeViewStart\nwait 1\n" + Scripts.DebugWin, Scripts.WonSave());
             string lowMemory = Run(Round, Scripts.WonSave(), "--memory", "1024");
             foreach (string output in new[] { off, lowMemory })
@@ -77,7 +76,7 @@ namespace Tests
                 GameData.StartByLocalNotification = true;
                 GameData.LastScreenOpenedThisSession = (int)AppStage.bonusCard;
             });
-            string second = Run("wait 4\nclick balanceButton\n" + Menu + "click menu_walletView\nwait 1\n" + Menu + "click menu_homeView\nwait 1\n", save);
+            string second = Run("wait 4\nclick balanceButton\n" + Scripts.Menu + "click menu_walletView\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n", save);
             foreach (string evt in new[] { "tutorial_Trial_In_Session trial_counts=1", "menu_titlesScreen", "menu_homeView", "wallet_page_by_balance", "wallet_page_by_menu",
                 "menu_walletView", "home_quit time=", "local_notification_page new_page=homeView", "local_notification_page last_page=bonusCard" })
                 Assert.Contains("analytics: " + evt, second);

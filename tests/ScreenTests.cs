@@ -6,7 +6,6 @@ namespace Tests
 {
     public class ScreenTests
     {
-        const string Menu = "click menuSwitch\nwait 0.5\n";
 
         [Fact]
         public void TitleWelcomesBackAfterAFirstWin()
@@ -50,7 +49,7 @@ namespace Tests
         [Fact]
         public void MenuListsTheOtherScreensAndTheWalletBadgeGoesOnceVisited()
         {
-            string output = Run("wait 4\nscreen\n" + Menu + "screen\nclick menu_walletView\nwait 1\n" + Menu + "screen\nclick menu_settingView\nwait 1\nscreen\n", Scripts.WonSave());
+            string output = Run("wait 4\nscreen\n" + Scripts.Menu + "screen\nclick menu_walletView\nwait 1\n" + Scripts.Menu + "screen\nclick menu_settingView\nwait 1\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             Assert.Contains("walletBadge [image]", screens[0]);
             Assert.DoesNotContain("menu_bonusCard", screens[0]);
@@ -111,7 +110,7 @@ namespace Tests
         public void SettingsSetVolumesSharingAndLinksAndReplayDemoAndSetup()
         {
             string save = Scripts.WonSave();
-            string output = Run("wait 4\n" + Menu + "click menu_settingView\nwait 1\nscreen\nset settingSFXSlider 0.5\nset settingBGMSlider 0.4\nset settingAllowShareData off\n"
+            string output = Run("wait 4\n" + Scripts.Menu + "click menu_settingView\nwait 1\nscreen\nset settingSFXSlider 0.5\nset settingBGMSlider 0.4\nset settingAllowShareData off\n"
                 + "click settingPolicyLink\nclick settingTosLink\nclick settingSupportLink\nclick settingHowToSetup\nwait 1\nscreen\nclick NextButton\nscreen\nclick BackButton\nclick BackButton\nwait 1\nscreen\n"
                 + "click settingSquatDemo\nwait 3.8\nscreen\nwait 5\nscreen\n", save);
             var screens = Screens(output);
@@ -129,7 +128,7 @@ namespace Tests
             Assert.Contains("character: Squat turned 45", screens[4]);
             Assert.Contains("AppStage: settingView", screens[5]);
 
-            string next = Run("wait 4\n" + Menu + "click menu_settingView\nwait 1\nscreen\n", save);
+            string next = Run("wait 4\n" + Scripts.Menu + "click menu_settingView\nwait 1\nscreen\n", save);
             Assert.Contains("sound: MainBGM volume 0.2", next);
             Assert.Contains("settingAllowShareData toggle off", Screens(next)[0]);
             Assert.Contains("settingSFXSlider slider 0.5", Screens(next)[0]);
@@ -138,7 +137,7 @@ namespace Tests
         [Fact]
         public void BonusCardShowsRewardsStreakAndTodaysRing()
         {
-            string output = Run("wait 4\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\n", Scripts.WonSave());
+            string output = Run("wait 4\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\n", Scripts.WonSave());
             string card = Screens(output)[0];
             Assert.Equal(25, Count(card, "coinTitle"));
             Assert.Contains("slot1 [image] sprite DoneIcon\n          coinTitle \"1\"\n          coinText \"x1\"\n          ringFill [image] fill 0.17", card);
@@ -147,7 +146,7 @@ namespace Tests
             Assert.Contains("coinTitle \"25\"\n          coinText \"x10\"", card);
             Assert.Contains("DaysText \"0 day streak\"", card);
 
-            string first = Run("wait 4\nclick homeViewStart\nclick demoSkipButton\nclick BackButton\nwait 1\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\nclick popupOkButton\nwait 1\nscreen\n");
+            string first = Run("wait 4\nclick homeViewStart\nclick demoSkipButton\nclick BackButton\nwait 1\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\nclick popupOkButton\nwait 1\nscreen\n");
             Assert.Contains("popupTitle \"Streak missed\"", Screens(first)[0]);
             Assert.Contains("popupDetail \"You missed a day.", Screens(first)[0]);
             Assert.DoesNotContain("popupTitle", Screens(first)[1]);
@@ -171,8 +170,8 @@ namespace Tests
         public void DebugPanelButtonsPerStageCoinsCrashLanguageAndClearSave()
         {
             string save = Scripts.WonSave();
-            string output = Run("wait 4\nclick debugToggle\nscreen\nclick addNewCoin\nclick crash\nclick language_ct\n" + Menu + "click menu_settingView\nwait 1\nscreen\n"
-                + "click language_cs\n" + Menu + "click menu_bonusCard\nwait 1\nscreen\nclick language_en\n" + Menu + "click menu_homeView\nwait 1\nclick homeViewStart\nwait 1\nscreen\n"
+            string output = Run("wait 4\nclick debugToggle\nscreen\nclick addNewCoin\nclick crash\nclick language_ct\n" + Scripts.Menu + "click menu_settingView\nwait 1\nscreen\n"
+                + "click language_cs\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\nclick language_en\n" + Scripts.Menu + "click menu_homeView\nwait 1\nclick homeViewStart\nwait 1\nscreen\n"
                 + "click detectionViewDone\nwait 1\nscreen\n", save);
             var screens = Screens(output);
             Assert.Contains("clearSave [button]", screens[0]);

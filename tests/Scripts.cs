@@ -7,6 +7,9 @@ namespace Tests
     /// <summary>Command scripts the job tests share, and a save folder after a first win.</summary>
     public static class Scripts
     {
+        /// <summary>Opens the menu.</summary>
+        public const string Menu = "click menuSwitch\nwait 0.5\n";
+
         /// <summary>First launch: title, home, start, skip the demo, grant the camera, both steps, detection view.</summary>
         public const string FirstLaunchToDetection =
             "wait 4\nclick debugToggle\nclick homeViewStart\nclick demoSkipButton\nclick EnableCameraButton\nwait 2\nclick NextButton\nclick StartButton\nwait 1\n";
