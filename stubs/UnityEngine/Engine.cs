@@ -132,7 +132,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(mb, args);
-                if (result is IEnumerator routine && (message == "Start" || message == "Awake")) mb.StartCoroutine(routine);
+                if (result is IEnumerator routine && message == "Start") mb.StartCoroutine(routine);
                 return result;
             }
             catch (TargetInvocationException e)
@@ -158,12 +158,7 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                if (c is MonoBehaviour mb)
-                {
-                    if (mb.gameObject.activeInHierarchy) Disable(mb);
-                    if (mb.awoken) Send(mb, "OnDestroy");
-                }
-                c.destroyed = true;
+                DestroyComponent(c);
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
@@ -172,18 +167,20 @@ namespace UnityEngine
         static void DestroyTree(GameObject go)
         {
             foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-            foreach (Component c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour mb)
-                {
-                    StopCoroutines(mb, x => true);
-                    CancelInvokes(mb);
-                    if (mb.awoken) Send(mb, "OnDestroy");
-                }
-                c.destroyed = true;
-            }
+            foreach (Component c in go.components.ToArray()) DestroyComponent(c);
             go.destroyed = true;
             objects.Remove(go);
+        }
+
+        /// <summary>OnDisable if still enabled, coroutines and Invokes stopped, OnDestroy if it ever woke.</summary>
+        static void DestroyComponent(Component c)
+        {
+            if (c is MonoBehaviour mb)
+            {
+                Disable(mb);
+                if (mb.awoken) Send(mb, "OnDestroy");
+            }
+            c.destroyed = true;
         }
 
         #endregion
