@@ -30,7 +30,10 @@ namespace Host
                     case "--save": Application.persistentDataPath = value; break;
                     case "--server": server = value; break;
                     case "--version": Application.version = value; break;
-                    case "--language": Application.systemLanguage = Enum.Parse<SystemLanguage>(value); break;
+                    case "--language":
+                        if (!Enum.TryParse(value, out SystemLanguage language) || !Enum.IsDefined(language)) goto default;
+                        Application.systemLanguage = language;
+                        break;
                     case "--memory": SystemInfo.systemMemorySize = int.Parse(value); break;
                     case "--network":
                         Application.internetReachability = value == "wifi" ? NetworkReachability.ReachableViaLocalAreaNetwork

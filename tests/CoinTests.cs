@@ -39,8 +39,9 @@ namespace Tests
             Assert.Contains("day2 [image] sprite onSprite", Screens(fifth)[1]);
 
             SaveEdit.Edit(save, () => GameData.DailyProgress = 6);
-            string seventh = Run(Scripts.ToDetection + Scripts.DebugWin, save);
+            string seventh = Run(Scripts.ToDetection + Scripts.DebugWin + "click resultViewOkButton\nwait 2\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\n", save);
             Assert.Equal(0, Count(seventh, "server: POST /transaction"));
+            Assert.Contains("slot5 [image] sprite DoneIcon\n          coinTitle \"5\"\n          coinText \"x5\"\n          ringFill [image]\n", Screens(seventh)[0]);
         }
 
         [Fact]

@@ -7,6 +7,8 @@ namespace Tests
     public class RoundTests
     {
         static readonly string Standing = Person.File(Person.Stand(1));
+        static readonly string WarmUp = Person.File(Person.Squat(75));
+        static readonly string HalfWay = Person.File(Enumerable.Range(1, 8).Select(i => Person.Frame(5f * i)).Concat(Enumerable.Repeat(Person.Frame(5), 16)).Concat(Person.Stand(8)));
 
         [Fact]
         public void DetectionRemindsOffCentreAndTooCloseThenScansIntoTheRound()
@@ -27,11 +29,9 @@ namespace Tests
         [Fact]
         public void RoundCountsGradedSquatsToAWinThenShowsTheResult()
         {
-            string warmUp = Person.File(Person.Squat(75));
-            string halfWay = Person.File(Enumerable.Range(1, 8).Select(i => Person.Frame(5f * i)).Concat(Enumerable.Repeat(Person.Frame(5), 16)).Concat(Person.Stand(8)));
             string graded = Person.File(Person.Squat(60).Concat(Person.Squat(68)).Concat(Enumerable.Range(0, 13).SelectMany(i => Person.Squat(75))));
-            string output = Run(Scripts.ToDetection + "camera " + Standing + "\nwait 3\nscreen\nwait 6\nscreen\ncamera " + warmUp + "\nwait 3.5\nscreen\n"
-                + "camera " + halfWay + "\nwait 1\nscreen\nwait 1\ncamera " + graded + "\nwait 1\nscreen\nwait 24\nscreen\nwait 12\nscreen\nclick resultViewOkButton\nwait 2\nscreen\n", Scripts.WonSave());
+            string output = Run(Scripts.ToDetection + "camera " + Standing + "\nwait 3\nscreen\nwait 6\nscreen\ncamera " + WarmUp + "\nwait 3.5\nscreen\n"
+                + "camera " + HalfWay + "\nwait 1\nscreen\nwait 1\ncamera " + graded + "\nwait 1\nscreen\nwait 24\nscreen\nwait 12\nscreen\nclick resultViewOkButton\nwait 2\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             Assert.Contains("countText", screens[0]);
             var cues = new[] { "sound: 3 ", "sound: 2 ", "sound: 1 ", "sound: Squat_To_Start" };
@@ -59,19 +59,21 @@ namespace Tests
         }
 
         [Fact]
-        public void RoundTimesOutToAFailAndEnergyIsSpentAtTheStart()
+        public void RoundTimesOutRightAfterAHalfSquatToAFailAndEnergyIsSpentAtTheStart()
         {
             string output = Run(Scripts.ToDetection + Scripts.DebugRound(3) + "click gameViewPauseButton\nclick pauseScreenQuitButton\nwait 2\nscreen\n"
-                + "click homeViewStart\nwait 1\n" + Scripts.DebugRound(0) + "wait 31\nscreen\nwait 16\nscreen\n", Scripts.WonSave());
+                + "click homeViewStart\nwait 1\ncamera " + Standing + "\nwait 9\ncamera " + WarmUp + "\nwait 30\ncamera " + HalfWay + "\nwait 1.5\nscreen\nwait 1.5\nscreen\nwait 12\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             Assert.Contains("homeViewEnergyCount \"2\"", screens[0]);
             Assert.Contains("homeViewEnergyReduce \"-1 energy\"", screens[0]);
+            Assert.Contains("reminderText \"Failed squat\"", screens[1]);
+            Assert.Contains("timerText \"00:01\"", screens[1]);
             Assert.Contains("analytics: rounds_fail counts=1", output);
             Assert.Contains("sound: Balloon_Deflate", output);
-            Assert.Matches("balloon: scale 0\\.\\d", screens[1]);
-            foreach (string part in new[] { "resultViewResultReport \"1 / 15\"", "resultViewResultTime \"30.0 s\"", "resultViewFailStamp \"FAIL\"", "Label \"Try again\"", "resultViewFailKatIcon [image]" })
-                Assert.Contains(part, screens[2]);
-            Assert.DoesNotContain("resultViewResultReward", screens[2]);
+            Assert.Matches("balloon: scale 0\\.\\d", screens[2]);
+            foreach (string part in new[] { "resultViewResultReport \"1 / 15\"", "resultViewResultTime \"30.0 s\"", "resultViewFailStamp \"FAIL\"", "resultViewOkButton [button]", "Label \"Try again\"", "resultViewShareButton [button]", "resultViewFailKatIcon [image]" })
+                Assert.Contains(part, screens[3]);
+            Assert.DoesNotContain("resultViewResultReward", screens[3]);
         }
     }
 }

@@ -153,17 +153,18 @@ namespace Tests
         }
 
         [Fact]
-        public void PauseStopsGameTimeResumesAndQuitsHome()
+        public void PauseInTheGameOrTheBackgroundStopsGameTimeResumesAndQuitsHome()
         {
-            string output = Run(Scripts.ToDetection + Scripts.DebugRound(0) + "wait 1\nclick gameViewPauseButton\nscreen\nwait 3\nscreen\n"
+            string output = Run(Scripts.ToDetection + Scripts.DebugRound(0) + "wait 1\nscreen\npause\nwait 3\nresume\nscreen\nclick gameViewPauseButton\nscreen\nwait 3\nscreen\n"
                 + "click pauseScreenResumeButton\nwait 3\nscreen\nclick gameViewPauseButton\nclick pauseScreenQuitButton\nwait 1\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             string timer = System.Text.RegularExpressions.Regex.Match(screens[0], "timerText \"[^\"]*\"").Value;
-            Assert.Contains("pauseScreenResumeButton [button]", screens[0]);
             Assert.Contains(timer, screens[1]);
-            Assert.DoesNotContain("pauseScreenResumeButton", screens[2]);
-            Assert.DoesNotContain(timer, screens[2]);
-            Assert.Contains("AppStage: homeView", screens[3]);
+            Assert.Contains("pauseScreenResumeButton [button]", screens[2]);
+            Assert.Contains(timer, screens[3]);
+            Assert.DoesNotContain("pauseScreenResumeButton", screens[4]);
+            Assert.DoesNotContain(timer, screens[4]);
+            Assert.Contains("AppStage: homeView", screens[5]);
         }
 
         [Fact]

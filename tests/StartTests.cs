@@ -6,9 +6,9 @@ namespace Tests
     public class StartTests
     {
         [Fact]
-        public void TitleGreetsThenHomeShowsEnergyAndBalance()
+        public void TitleGreetsThenHomeShowsFullEnergyAndBalance()
         {
-            string output = Run("wait 1\nscreen\nwait 5\nscreen\n");
+            string output = Run("wait 1\nscreen\nwait 3.5\nscreen\n");
             var screens = Screens(output);
             Assert.Contains("AppStage: titlesScreen", screens[0]);
             Assert.Contains("greetingText \"Hi, I am Kat!\"", screens[0]);

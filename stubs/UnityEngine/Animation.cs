@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine's Animator, AudioSource, cameras and renderers (UnityEngine).
 // No controller assets exist, so one rule stands for them: the initial state is Idle; SetTrigger and
-// Play enter the state of that name at normalizedTime 0; normalizedTime runs at the float parameter
-// SquatMultiplier per second (1 when never set); a state other than Idle that has reached 1 (or gone
-// below 0) at the start of a frame's step returns to Idle. Audio logs what it plays.
+// Play enter the state of that name at normalizedTime 0; normalizedTime runs at 1 per second, the squat
+// states (Squat, SquatDown, SquatUp) at the float parameter SquatMultiplier per second (1 when never
+// set), as the controller binds that multiplier to the squat clips only; a state other than Idle
+// that has reached 1 (or gone below 0) at the start of a frame's step returns to Idle. Audio logs
+// what it plays.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,6 +27,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        static readonly string[] squatStates = { "Squat", "SquatDown", "SquatUp" };
         readonly HashSet<string> triggers = new HashSet<string>();
         string state = "Idle";
         float normalizedTime;
@@ -51,7 +54,7 @@ namespace UnityEngine
         internal void Step(float deltaTime)
         {
             if (state != "Idle" && (normalizedTime >= 1f || normalizedTime < 0f)) Enter("Idle");
-            float speed = floats.TryGetValue("SquatMultiplier", out float m) ? m : 1f;
+            float speed = Array.IndexOf(squatStates, state) >= 0 && floats.TryGetValue("SquatMultiplier", out float m) ? m : 1f;
             normalizedTime += speed * deltaTime;
         }
     }

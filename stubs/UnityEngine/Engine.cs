@@ -1,11 +1,13 @@
 // Stand-in for the Unity engine's player loop (UnityEngine): messages, activation, coroutines,
-// Invoke timers, destruction and scene loading. Frames are a fixed 1/30 s and run as fast as they
-// compute; the host and the tests drive them through this class.
+// Invoke timers, destruction and scene loading. Frames are a fixed 1/30 s, paced to the wall clock
+// as on a phone (a frame that computes faster waits out the rest of its 1/30 s); while the app is
+// paused no frame runs. The host and the tests drive them through this class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -43,6 +45,8 @@ namespace UnityEngine
 
         public static string ActiveScene { get; private set; } = string.Empty;
         public static bool HasQuit { get; private set; }
+        /// <summary>The app is in the background: the player loop stops.</summary>
+        public static bool Paused { get; private set; }
 
         /// <summary>Registers the code that builds a scene, as a scene file would hold it.</summary>
         public static void RegisterScene(string sceneName, Action build) => sceneBuilders[sceneName] = build;
@@ -258,6 +262,7 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start, Update, coroutines and Invokes, tweens, animators, destruction, scene loads.</summary>
         public static void Frame()
         {
+            DateTime frameStart = DateTime.UtcNow;
             inFrame = true;
             Time.Advance(FrameTime);
 
@@ -303,11 +308,14 @@ namespace UnityEngine
                 op.isDone = true;
             }
             inFrame = false;
+            TimeSpan rest = frameStart.AddSeconds(FrameTime) - DateTime.UtcNow;
+            if (rest > TimeSpan.Zero) Thread.Sleep(rest);
         }
 
-        /// <summary>Runs frames until that much game time (at time scale 1) has passed.</summary>
+        /// <summary>Runs frames for that much wall-clock time; while paused, only the time passes.</summary>
         public static void RunSeconds(float seconds)
         {
+            if (Paused) { Thread.Sleep(TimeSpan.FromSeconds(seconds)); return; }
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !HasQuit; i++) Frame();
         }
@@ -365,9 +373,10 @@ namespace UnityEngine
                 if (go.transform.parent == null) DestroyNow(go);
         }
 
-        /// <summary>OnApplicationPause(pause) to every active behaviour.</summary>
+        /// <summary>OnApplicationPause(pause) to every active behaviour; no frame runs while paused.</summary>
         public static void Pause(bool pause)
         {
+            Paused = pause;
             foreach (GameObject go in objects.ToArray())
                 if (go.activeInHierarchy)
                     foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) Send(mb, "OnApplicationPause", pause);

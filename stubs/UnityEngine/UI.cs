@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's events and UI (UnityEngine.Events, UnityEngine.UI): listeners,
-// Text, Image, RawImage, Button, Toggle, Slider and InputField. Setting a new slider or toggle value
+// Text, Image (fillAmount clamped to 0..1), RawImage, Button, Toggle, Slider and InputField. Setting a new slider or toggle value
 // invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
@@ -74,8 +74,10 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        float fill = 1f;
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+        /// <summary>Clamped to 0..1, as Unity does.</summary>
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 
     public class RawImage : Graphic
