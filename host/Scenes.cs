@@ -214,7 +214,9 @@ namespace Host
         {
             Transform t = screen.transform;
             Set(screen, "homeViewBalance", Label(t, "homeViewBalance"));
-            Set(screen, "balacneButton", MakeButton(t, "balanceButton"));
+            Button balance = MakeButton(t, "balanceButton");
+            balance.onClick.AddPersistentListener(() => screen.OnSwitchStagePressed(AppStage.walletView));
+            Set(screen, "balacneButton", balance);
             Set(screen, "homeViewCoinGain", Label(t, "homeViewCoinGain"));
             Set(screen, "homeViewSquatCount", Loc(t, "homeViewSquatCount", "txt_home_squat_count"));
             Set(screen, "homeViewEnergyCount", Label(t, "homeViewEnergyCount"));
@@ -389,19 +391,27 @@ namespace Host
             Set(screen, "walletBalance", Label(t, "walletBalance"));
             foreach (string input in new[] { "emailInput", "walletAddressInput", "amountInput" })
                 Set(screen, input, Child<InputField>(t, input));
-            Set(screen, "cashOutButton", MakeButton(t, "cashOutButton", "txt_cash_out"));
+            Button cashOut = MakeButton(t, "cashOutButton", "txt_cash_out");
+            Set(screen, "cashOutButton", cashOut);
 
+            // The popup opens with the result and the loading blocker hidden; confirm shows the
+            // result with the blocker over it, which the server's reply hides.
             GameObject popupObject = Obj("cashoutConfirmationPopup", t, false);
             var popup = popupObject.AddComponent<CashoutConfirmationPopup>();
             Set(popup, "TextMessage", Loc(popupObject.transform, "TextMessage", "txt_popup_cashout_confirm"));
-            Set(popup, "confirmButton", MakeButton(popupObject.transform, "confirmButton", "txt_confirm"));
-            Set(popup, "loadingPopupScreen", Obj("loadingPopupScreen", popupObject.transform, false).transform);
-            Transform result = Obj("successPopupScreen", popupObject.transform).transform;
+            Button confirm = MakeButton(popupObject.transform, "confirmButton", "txt_confirm");
+            Set(popup, "confirmButton", confirm);
+            Transform result = Obj("successPopupScreen", popupObject.transform, false).transform;
             Set(popup, "serverResultTitleText", Loc(result, "serverResultTitleText", ""));
             Set(popup, "serverResultText", Loc(result, "serverResultText", ""));
             Set(popup, "successPopupScreen", result);
+            Transform loading = MakeImage(popupObject.transform, "loadingPopupScreen", false).transform;
+            Set(popup, "loadingPopupScreen", loading);
+            cashOut.onClick.AddPersistentListener(() => { result.gameObject.SetActive(false); loading.gameObject.SetActive(false); });
+            confirm.onClick.AddPersistentListener(() => { result.gameObject.SetActive(true); loading.gameObject.SetActive(true); });
             MakeButton(popupObject.transform, "closeButton", "txt_close").onClick.AddPersistentListener(() =>
             {
+                result.gameObject.SetActive(false);
                 popupObject.SetActive(false);
                 GameSetting.Instance.MainUIController.UIUpdate();
             });

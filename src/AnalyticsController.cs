@@ -331,6 +331,7 @@ public class AnalyticsController : Singleton<AnalyticsController>
 
         GameData.SessionNumber++;
         GameData.TrialInSession = 0;
+        GameData.AttemptInSession = 0;
     }
 
     private void SendLastSessionsAnalytics()

@@ -66,19 +66,30 @@ namespace Tests
         public void WalletCashOutTakesCoinsPostsItAndShowsTheServersAnswer()
         {
             string save = Scripts.WonSave();
-            string wallet = "wait 4\nclick debugToggle\nclick addNewCoin\n" + Scripts.Menu + "click menu_walletView\nwait 1\nset emailInput kat@example.com\nset walletAddressInput 0xKAT\n";
-            string output = Run(wallet + "set amountInput 1000\nclick cashOutButton\nclick confirmButton\nclick closeButton\nset amountInput 12.5\nclick cashOutButton\nclick confirmButton\nclick closeButton\n"
-                + "set amountInput 20\nclick cashOutButton\nscreen\nclick confirmButton\nwait 1\nscreen\nclick closeButton\nwait 0.5\nscreen\n", save);
+            string wallet = "wait 4\nclick debugToggle\nclick addNewCoin\nclick balanceButton\nwait 1\nset emailInput kat@example.com\nset walletAddressInput 0xKAT\n";
+            string output = Run(wallet + "screen\nset amountInput 1000\nclick cashOutButton\nclick confirmButton\nclick closeButton\nset amountInput 12.5\nclick cashOutButton\nclick confirmButton\nclick closeButton\n"
+                + "set amountInput 20\nclick cashOutButton\nscreen\nclick confirmButton\nscreen\nwait 1\nscreen\nclick closeButton\nwait 0.5\nscreen\nclick cashOutButton\nscreen\n", save);
             var screens = Screens(output);
+            Assert.Contains("analytics: wallet_page_by_balance", output);
+            Assert.Contains("AppStage: walletView", screens[0]);
+            screens.RemoveAt(0);
             Assert.Contains("Error in Cashout", After(output, "click confirmButton", 1));
             Assert.Contains("wrong amount input!", After(output, "click confirmButton", 2));
             Assert.Equal(1, Count(output, "server: POST /cashout"));
             Assert.Contains("server: POST /cashout {\"RequestTime\"", output);
             Assert.Matches("POST /cashout .*\"EmailAddress\":\"kat@example.com\",\"WalletAddress\":\"0xKAT\",\"DeviceID\":\"[0-9a-f]+\",\"LymAmount\":20}", output);
             Assert.Contains("TextMessage \"Send 20 coins to wallet 0xKAT? We will e-mail kat@example.com.\"", screens[0]);
-            Assert.Contains("serverResultTitleText \"Success\"", screens[1]);
-            Assert.Contains("serverResultText \"Your cash-out has been sent.\"", screens[1]);
-            Assert.Contains("walletBalance \"36\"", screens[2]);
+            Assert.DoesNotContain("successPopupScreen", screens[0]);
+            Assert.DoesNotContain("loadingPopupScreen", screens[0]);
+            Assert.Contains("successPopupScreen", screens[1]);
+            Assert.Contains("loadingPopupScreen [image]", screens[1]);
+            Assert.Contains("serverResultTitleText \"Success\"", screens[2]);
+            Assert.Contains("serverResultText \"Your cash-out has been sent.\"", screens[2]);
+            Assert.DoesNotContain("loadingPopupScreen", screens[2]);
+            Assert.Contains("walletBalance \"36\"", screens[3]);
+            Assert.Contains("TextMessage \"Send 20 coins", screens[4]);
+            Assert.DoesNotContain("serverResultTitleText", screens[4]);
+            Assert.DoesNotContain("loadingPopupScreen", screens[4]);
 
             string failed = Run(wallet + "set amountInput 5\nclick cashOutButton\nclick confirmButton\nwait 1\nscreen\n", save, "--server", DeadServer);
             Assert.Contains("serverResultTitleText \"Failed\"", Screens(failed)[0]);

@@ -19,7 +19,7 @@ namespace Tests
             string video = Directory.GetFiles(bucket, "*.mp4").Single();
             Assert.Matches("^MP4 640x480 30 fps, \\d{3,} frames", File.ReadAllText(video));
             string metadata = File.ReadAllText(video + ".metadata.json");
-            foreach (string pair in new[] { "\"SquatCount\": \"15\"", "\"AttemptInSession\": \"2\"", "\"AttemptInLifetime\": \"2\"", "\"Device\": \"Host device\"",
+            foreach (string pair in new[] { "\"SquatCount\": \"15\"", "\"AttemptInSession\": \"1\"", "\"AttemptInLifetime\": \"2\"", "\"Device\": \"Host device\"",
                 "\"OS\": \"Android OS (host)\"", "\"Language\": \"ChineseTraditional\"", "\"BuildVersion\": \"1.2.0\"", "\"SessionNumber\": \"1\"", "\"Platform\": \"Android\"", "\"IP\"",
                 "\"LocalTime\": \"" + Path.GetFileNameWithoutExtension(video) + "\"" })
                 Assert.Contains(pair, metadata);
@@ -76,7 +76,7 @@ namespace Tests
                 GameData.StartByLocalNotification = true;
                 GameData.LastScreenOpenedThisSession = (int)AppStage.bonusCard;
             });
-            string second = Run("wait 4\nclick balanceButton\n" + Scripts.Menu + "click menu_walletView\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n", save);
+            string second = Run("wait 4\nclick balanceButton\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n" + Scripts.Menu + "click menu_walletView\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n", save);
             foreach (string evt in new[] { "tutorial_Trial_In_Session trial_counts=1", "menu_titlesScreen", "menu_homeView", "wallet_page_by_balance", "wallet_page_by_menu",
                 "menu_walletView", "home_quit time=", "local_notification_page new_page=homeView", "local_notification_page last_page=bonusCard" })
                 Assert.Contains("analytics: " + evt, second);

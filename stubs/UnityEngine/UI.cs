@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's events and UI (UnityEngine.Events, UnityEngine.UI): listeners,
-// Text, Image (fillAmount clamped to 0..1), RawImage, Button, Toggle, Slider and InputField. Setting a new slider or toggle value
-// invokes onValueChanged, as in Unity.
+// Text, Image (fillAmount clamped to 0..1), RawImage, Button, Toggle, Slider and InputField.
+// Setting a new slider or toggle value invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
 
