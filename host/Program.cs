@@ -14,13 +14,14 @@ namespace Host
 {
     public static class Program
     {
-        const string Usage = "usage: dotnet run --project host [-- --save DIR] [--server URL] [--version V] [--language SystemLanguage] [--memory MB] [--network wifi|carrier|none]";
+        const string Usage = "usage: dotnet run --project host [-- --save DIR] [--server URL] [--version V] [--language SystemLanguage] [--memory MB] [--network wifi|carrier|none] [--notification]";
 
         public static int Main(string[] args)
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             string server = null;
+            bool fromNotification = false;
             Application.persistentDataPath = "save";
             for (int i = 0; i < args.Length; i++)
             {
@@ -39,11 +40,13 @@ namespace Host
                         Application.internetReachability = value == "wifi" ? NetworkReachability.ReachableViaLocalAreaNetwork
                             : value == "carrier" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.NotReachable;
                         break;
+                    case "--notification": fromNotification = true; continue;
                     default: Console.Error.WriteLine(Usage); return 2;
                 }
                 i++;
             }
 
+            if (fromNotification) Unity.Notifications.Android.AndroidNotificationCenter.OpenFromLastScheduled();
             CynoraServer ownServer = server == null ? CynoraServer.Start(0) : null;
             Scenes.ServerUrl = (server ?? ownServer.Url).TrimEnd('/');
             Console.WriteLine("host: save " + Application.persistentDataPath + ", server " + Scenes.ServerUrl);

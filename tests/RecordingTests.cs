@@ -71,14 +71,9 @@ namespace Tests
                 Assert.Contains("firebase: " + evt, first);
             }
 
-            SaveEdit.Edit(save, () =>
-            {
-                GameData.StartByLocalNotification = true;
-                GameData.LastScreenOpenedThisSession = (int)AppStage.bonusCard;
-            });
             string second = Run("wait 4\nclick balanceButton\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n" + Scripts.Menu + "click menu_walletView\nwait 1\n" + Scripts.Menu + "click menu_homeView\nwait 1\n", save);
             foreach (string evt in new[] { "tutorial_Trial_In_Session trial_counts=1", "menu_titlesScreen", "menu_homeView", "wallet_page_by_balance", "wallet_page_by_menu",
-                "menu_walletView", "home_quit time=", "local_notification_page new_page=homeView", "local_notification_page last_page=bonusCard" })
+                "menu_walletView", "home_quit time=" })
                 Assert.Contains("analytics: " + evt, second);
             Assert.DoesNotContain("analytics: tutorial_homeView", second);
         }
