@@ -16,18 +16,10 @@ namespace Unity.Notifications.Android
 
     public struct AndroidNotificationChannel
     {
-        public AndroidNotificationChannel(string id, string name, string description, Importance importance)
-        {
-            Id = id;
-            Name = name;
-            Description = description;
-            Importance = importance;
-        }
+        /// <summary>Name, description and importance are what the phone's settings show; nothing here reads them.</summary>
+        public AndroidNotificationChannel(string id, string name, string description, Importance importance) => Id = id;
 
         public string Id { get; set; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public Importance Importance { get; set; }
     }
 
     public struct AndroidNotification
@@ -46,16 +38,9 @@ namespace Unity.Notifications.Android
 
     public class AndroidNotificationIntentData
     {
-        public AndroidNotificationIntentData(int id, string channelId, AndroidNotification notification)
-        {
-            Id = id;
-            Channel = channelId;
-            Notification = notification;
-        }
+        public AndroidNotificationIntentData(int id) => Id = id;
 
         public int Id { get; }
-        public string Channel { get; }
-        public AndroidNotification Notification { get; }
     }
 
     public class AndroidNotificationCenter
@@ -82,7 +67,7 @@ namespace Unity.Notifications.Android
         {
             List<Scheduled> scheduled = Load();
             Scheduled last = scheduled.Count > 0 ? scheduled[scheduled.Count - 1] : null;
-            launchIntent = last == null ? null : new AndroidNotificationIntentData(last.Id, last.Channel, last.Notification);
+            launchIntent = last == null ? null : new AndroidNotificationIntentData(last.Id);
         }
 
         public static void RegisterNotificationChannel(AndroidNotificationChannel channel) => channels.Add(channel.Id);
