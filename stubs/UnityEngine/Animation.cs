@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine's Animator, AudioSource, cameras and renderers (UnityEngine).
 // No controller assets exist, so one rule stands for them: the initial state is Idle; SetTrigger and
-// Play enter the state of that name at normalizedTime 0; normalizedTime runs at 1 per second, the squat
-// states (Squat, SquatDown, SquatUp) at the float parameter SquatMultiplier per second (1 when never
-// set), as the controller binds that multiplier to the squat clips only; a state other than Idle
-// that has reached 1 (or gone below 0) at the start of a frame's step returns to Idle. Audio logs
-// what it plays.
+// Play enter the state of that name at normalizedTime 0; normalizedTime runs at 1 per second, the
+// squat states (Squat, SquatDown, SquatUp) at the float parameter SquatMultiplier per second (1 when
+// never set), as the controller binds that multiplier to the squat clips only; a state other than
+// Idle that has reached 1 (or gone below 0) at the start of a frame's step returns to Idle. Audio
+// logs what it plays.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
