@@ -70,9 +70,9 @@ public class BonusCard : UIScreen
 
         for (int i = 0; i < 25; i++)
         {
-            // The slots wrap every 25 days; a combo of 27 fills slots 0 to 2, and a combo of 0
-            // still fills slot 0.
-            bool done = i <= (combo % 25);
+            // The slots wrap every 25 days, as the card's day titles do; a combo of 27 fills slots
+            // 0 and 1, and a combo of 0 or 25 fills none of the page.
+            bool done = i < (combo % 25);
             CoinsItems[i].Switched(done);
         }
 

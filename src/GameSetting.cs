@@ -394,7 +394,8 @@ public class GameSetting : MonoBehaviour
 
     /// <summary>
     /// Returns the whole number of days since 2018-08-01, the constant in the code, whatever the
-    /// variable's name says. The first call on a new day number also stores it and runs DailyReset.
+    /// variable's name says. The first call on a new day number also stores it and runs DailyReset,
+    /// which breaks the streak when a day was skipped.
     /// </summary>
     int GetTodayDate()
     {
@@ -405,6 +406,8 @@ public class GameSetting : MonoBehaviour
         if (diffResult.Days != _today)
         {
             Debug.Log("Daily reset :" + diffResult.Days + " " + _today);
+            // A day skipped since the last login had no progress, so the streak breaks.
+            if (diffResult.Days - _today > 1) DailyProgress = 0;
             _today = diffResult.Days;
             DailyReset();
         }

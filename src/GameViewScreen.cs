@@ -88,6 +88,8 @@ public class GameViewScreen : UIScreen
         gameStage = GameStage.initiate;
 
         gameViewCountDown = gameViewCountDownMax;
+        soundLastUpdate = 4;
+        delayTimeReported = false;
         gameSetting.SquatDetection.DetectionEnable = false;
         gameSetting.DetectionCanvas.gameObject.SetActive(true);
         gameSetting.DeviceCamera.gameObject.SetActive(true);
@@ -105,7 +107,8 @@ public class GameViewScreen : UIScreen
     }
 
     /// <summary>
-    /// Starts at 4 so the first whole second, 3, counts as new and its sound plays.
+    /// Starts at 4, and goes back to 4 on each start, so the first whole second, 3, counts as new
+    /// and its sound plays.
     /// </summary>
     private int soundLastUpdate = 4;
     /// <summary>
@@ -204,13 +207,14 @@ public class GameViewScreen : UIScreen
             case GameStage.changeBackground:
                 if (GameSetting.Instance.AnimationController.ChangeBackgroundReady)
                 {
+                    nextGameStage = Time.time + gameSetting.countDownLenght;
                     gameStage = GameStage.countDown;
                 }
                 break;
             case GameStage.countDown:
                 ratio = nextGameStage - Time.time;
-                // The loop stops at -1, not 0, so the last whole second is shown before play. This
-                // reuses the warm-up deadline, which may already have passed.
+                // The loop stops at -1, not 0, so the last whole second is shown before play. The
+                // deadline is countDownLenght after the background change.
                 gameViewCountDown = Mathf.FloorToInt(ratio);
                 if (gameViewCountDown <= -1)
                 {

@@ -20,7 +20,7 @@ public class HiIAmKatScreen : UIScreen
     protected override void OnEnable()
     {   
         base.OnEnable();
-        StartCoroutine( DelayStart() );
+        StartCoroutine( "DelayStart" );
 
         if (!GameData.DidFirstWin)
         {
@@ -39,9 +39,8 @@ public class HiIAmKatScreen : UIScreen
     {
         base.OnDisable();
 
-        // This passes a new iterator rather than the running one, so the started coroutine is not
-        // the one targeted.
-        StopCoroutine( DelayStart() );
+        // Started by name, so the running coroutine is the one stopped.
+        StopCoroutine( "DelayStart" );
     }
 
     private IEnumerator DelayStart()

@@ -48,9 +48,11 @@ public class MenuButton : MonoBehaviour
         }
         menuSwitch.onClick.AddListener(OnMenuSwitchPressed);
 
-        // Starts one screen height below and slides up to y 0 over 0.5 seconds.
+        // Starts one screen height below and slides up to local y 0 over 0.5 seconds, ending the
+        // slide-out that a disable may have left running.
+        transform.DOKill();
         transform.localPosition = new Vector3(transform.localPosition.x, -Screen.height, 0);
-        transform.DOMoveY(0, 0.5f);
+        transform.DOLocalMoveY(0, 0.5f);
 
         UpdateWalletNotificaion();
     }
@@ -64,7 +66,7 @@ public class MenuButton : MonoBehaviour
         menuSwitch.onClick.RemoveAllListeners();
 
         transform.localPosition = new Vector3(transform.localPosition.x, 0, 0);
-        transform.DOMoveY(-Screen.height, 0.5f);
+        transform.DOLocalMoveY(-Screen.height, 0.5f);
     }
 
     void Update()

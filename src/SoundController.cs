@@ -46,19 +46,19 @@ public class SoundController : MonoBehaviour
     {
 		AudioSource selectedEfxSource = efxSource;
 
-		// Later checks override earlier ones. Whenever efxSource3 is playing, the clip goes to
+		// Takes the first source that is not playing; when all three are, the clip goes to
 		// efxSource and replaces what it is playing.
-		if (efxSource.isPlaying)
+		if (selectedEfxSource.isPlaying)
 		{
 			selectedEfxSource = efxSource2;
 		}
 
-		if (efxSource2.isPlaying)
+		if (selectedEfxSource.isPlaying)
 		{
 			selectedEfxSource = efxSource3;
 		}
 
-		if (efxSource3.isPlaying)
+		if (selectedEfxSource.isPlaying)
 		{
 			selectedEfxSource = efxSource;
 		}

@@ -94,6 +94,7 @@ using static PoseNet;
             get {
                 float fill = 0.1f;
                 if (stage == DetectStage.targetParts) {
+                    fill = 1f;
                     // Reaches 1 two seconds after scanStart; the scan needs both this and a full
                     // sample list.
                     float timeFill = (Time.time - scanStart) / 2f;
@@ -131,7 +132,7 @@ using static PoseNet;
             }
              if (Pose.score > 0) {
                 lastDrawPose = Pose;
-                GameSetting.Instance.GLRenderer.DrawResults(filteredPoses, GameSetting.Instance.cameraController.InOutScale , BoneColor, JointsColour, JointSize, drawScale: drawScale);
+                GameSetting.Instance.GLRenderer.DrawResults(new List<Pose>() { Pose }, GameSetting.Instance.cameraController.InOutScale , BoneColor, JointsColour, JointSize, drawScale: drawScale);
                 return true;
             } else if (lastDrawPose.score > 0) {
                 GameSetting.Instance.GLRenderer.DrawResults(new List<Pose>() { lastDrawPose }, GameSetting.Instance.cameraController.InOutScale, BoneColor, JointsColour, JointSize, drawScale: drawScale);
@@ -391,6 +392,7 @@ using static PoseNet;
                     // User is standing straight
                     if (bodyPosition > 1f - posAccuracy) {
                         stage = DetectStage.rest;
+                        UpdateRestTimer(true);
                         GameSetting.Instance.AnimationController.ResetSpeed();
                         GameSetting.Instance.MainUIController.OnSquatCount(squatQualityCheck.GetScore());
                         squatQualityCheck = new SquatQualityCheck();

@@ -75,7 +75,7 @@ public static class SystemExtensions {
             var remain = ((unitCount - 1) % 3) + 1;
             if (index < UnitTerms.Length) {
                 unitString = UnitTerms[index];
-                string roundedNum = Math.Round(number / Math.Pow(10, unitCount - remain), digit).ToString();
+                string roundedNum = Math.Round(number / Math.Pow(10, unitCount - remain), digit).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 if (!roundedNum.Contains(".")) {
                     roundedNum += ".";
                 }

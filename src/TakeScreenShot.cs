@@ -12,9 +12,8 @@ public class TakeScreenShot : MonoBehaviour
 
     void TakePhoto()
     {
-        // Uses a 12-hour clock with no AM/PM marker, so a morning and an evening shot in the same
-        // minute-second get the same name and overwrite each other.
-        ScreenCapture.CaptureScreenshot("ScreenShots/ScreenShot_" + DateTime.Now.ToString("yyMMdd_hhmmss") + ".png");
-        Debug.Log("Captured " + DateTime.Now.ToString("yyMMdd_hhmmss"));
+        // Uses a 24-hour clock, so a morning and an evening shot get different names.
+        ScreenCapture.CaptureScreenshot("ScreenShots/ScreenShot_" + DateTime.Now.ToString("yyMMdd_HHmmss") + ".png");
+        Debug.Log("Captured " + DateTime.Now.ToString("yyMMdd_HHmmss"));
     }
 }

@@ -41,7 +41,7 @@ namespace Tests
             SaveEdit.Edit(save, () => GameData.DailyProgress = 6);
             string seventh = Run(Scripts.ToDetection + Scripts.DebugWin + "click resultViewOkButton\nwait 2\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\n", save);
             Assert.Equal(0, Count(seventh, "server: POST /transaction"));
-            Assert.Contains("slot5 [image] sprite DoneIcon\n          coinTitle \"5\"\n          coinText \"x5\"\n          ringFill [image]\n", Screens(seventh)[0]);
+            Assert.Contains("slot5 [image] sprite NotDoneIcon\n          coinTitle \"5\"\n          coinText \"x5\"\n          ringFill [image]\n", Screens(seventh)[0]);
         }
 
         [Fact]
@@ -54,12 +54,16 @@ namespace Tests
             Assert.Contains("DaysText \"2 day streak\"", card);
             Assert.Contains("slot1 [image] sprite DoneIcon\n          coinTitle \"1\"\n          coinText \"x1\"\n          ringFill [image] fill 0.33", card);
             Assert.Contains("slot2 [image] sprite DoneIcon\n          coinTitle \"2\"\n          coinText \"x1\"\n          ringFill [image]\n", card);
-            Assert.Contains("slot3 [image] sprite DoneIcon\n          coinTitle \"3\"\n          coinText \"x1\"\n          ringFill [image] fill 0\n", card);
+            Assert.Contains("slot3 [image] sprite NotDoneIcon\n          coinTitle \"3\"\n          coinText \"x1\"\n          ringFill [image] fill 0\n", card);
             Assert.DoesNotContain("popupTitle", card);
 
             string missed = Run(bonus, SaveEdit.Yesterday(Scripts.WonSave(), 0, 3, 3));
             Assert.Contains("DaysText \"0 day streak\"", Screens(missed)[0]);
             Assert.Contains("popupTitle \"Streak missed\"", Screens(missed)[0]);
+
+            string skipped = Run(bonus, SaveEdit.Edit(SaveEdit.Yesterday(Scripts.WonSave(), 2, 3), () => GameData.LastLogin = SaveEdit.Today - 3));
+            Assert.Contains("DaysText \"0 day streak\"", Screens(skipped)[0]);
+            Assert.Contains("popupTitle \"Streak missed\"", Screens(skipped)[0]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -45,6 +46,15 @@ namespace Tests
         public void DecimalDisplayFloorsSmallAndSuffixesLargeNumbers(double number, int digit, string expected)
         {
             Assert.Equal(expected, number.ToDecimalDisplay(digit));
+        }
+
+        [Fact]
+        public void DecimalDisplayKeepsItsDotOnACommaCulture()
+        {
+            CultureInfo before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal("1.23M", 1234567.ToDecimalDisplay()); }
+            finally { CultureInfo.CurrentCulture = before; }
         }
 
         [Fact]

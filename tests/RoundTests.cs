@@ -30,7 +30,7 @@ namespace Tests
         public void RoundCountsGradedSquatsToAWinThenShowsTheResult()
         {
             string graded = Person.File(Person.Squat(60).Concat(Person.Squat(68)).Concat(Enumerable.Range(0, 13).SelectMany(i => Person.Squat(75))));
-            string output = Run(Scripts.ToDetection + "camera " + Standing + "\nwait 3\nscreen\nwait 6\nscreen\ncamera " + WarmUp + "\nwait 3.5\nscreen\n"
+            string output = Run(Scripts.ToDetection + "camera " + Standing + "\nwait 3\nscreen\nwait 6\nscreen\ncamera " + WarmUp + "\nwait 3.5\nscreen\nwait 3\nscreen\n"
                 + "camera " + HalfWay + "\nwait 1\nscreen\nwait 1\ncamera " + graded + "\nwait 1\nscreen\nwait 24\nscreen\nwait 12\nscreen\nclick resultViewOkButton\nwait 2\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             Assert.Contains("countText", screens[0]);
@@ -41,6 +41,9 @@ namespace Tests
             Assert.Contains("sound: Scene_Change", output);
             Assert.DoesNotContain("hint", screens[2]);
             Assert.Contains("gameViewSquatCount \"14\"", screens[2]);
+            Assert.DoesNotContain("timerText", screens[2]);
+            Assert.Contains("timerText \"00:", screens[3]);
+            screens.RemoveAt(3);
             Assert.Contains("reminderText \"Failed squat\"", screens[3]);
             Assert.Contains("gameViewSquatCount \"14\"", screens[3]);
             Assert.Matches("character: Squat(Down|Up)", screens[4]);
@@ -62,7 +65,7 @@ namespace Tests
         public void RoundTimesOutRightAfterAHalfSquatToAFailAndEnergyIsSpentAtTheStart()
         {
             string output = Run(Scripts.ToDetection + Scripts.DebugRound(3) + "click gameViewPauseButton\nclick pauseScreenQuitButton\nwait 2\nscreen\n"
-                + "click homeViewStart\nwait 1\ncamera " + Standing + "\nwait 9\ncamera " + WarmUp + "\nwait 30\ncamera " + HalfWay + "\nwait 1.5\nscreen\nwait 1.5\nscreen\nwait 12\nscreen\n", Scripts.WonSave());
+                + "click homeViewStart\nwait 1\ncamera " + Standing + "\nwait 9\ncamera " + WarmUp + "\nwait 33\ncamera " + HalfWay + "\nwait 1.5\nscreen\nwait 1.5\nscreen\nwait 12\nscreen\n", Scripts.WonSave());
             var screens = Screens(output);
             Assert.Contains("homeViewEnergyCount \"2\"", screens[0]);
             Assert.Contains("homeViewEnergyReduce \"-1 energy\"", screens[0]);

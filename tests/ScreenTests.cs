@@ -140,7 +140,7 @@ namespace Tests
             string output = Run("wait 4\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nscreen\n", Scripts.WonSave());
             string card = Screens(output)[0];
             Assert.Equal(25, Count(card, "coinTitle"));
-            Assert.Contains("slot1 [image] sprite DoneIcon\n          coinTitle \"1\"\n          coinText \"x1\"\n          ringFill [image] fill 0.17", card);
+            Assert.Contains("slot1 [image] sprite NotDoneIcon\n          coinTitle \"1\"\n          coinText \"x1\"\n          ringFill [image] fill 0.17", card);
             Assert.Contains("slot2 [image] sprite NotDoneIcon\n          coinTitle \"2\"\n          coinText \"x1\"\n          ringFill [image] fill 0\n", card);
             Assert.Contains("coinTitle \"5\"\n          coinText \"x5\"", card);
             Assert.Contains("coinTitle \"25\"\n          coinText \"x10\"", card);

@@ -17,9 +17,9 @@ namespace Tests
         /// <summary>After a first win: title, home, start, detection view.</summary>
         public const string ToDetection = "wait 4\nclick debugToggle\nclick homeViewStart\nwait 1\n";
 
-        /// <summary>From the detection view: the debug panel's detection done, the warm-up squat, then the round's squats by hand.</summary>
+        /// <summary>From the detection view: the debug panel's detection done, the warm-up squat, the background change and countdown, then the round's squats by hand.</summary>
         public static string DebugRound(int squats) =>
-            "click detectionViewDone\nwait 5\nclick gameViewSquat\nwait 3\n" + string.Concat(Enumerable.Repeat("click gameViewSquat\n", squats));
+            "click detectionViewDone\nwait 5\nclick gameViewSquat\nwait 6\n" + string.Concat(Enumerable.Repeat("click gameViewSquat\n", squats));
 
         /// <summary>A round won by hand, up to the result view's buttons.</summary>
         public static readonly string DebugWin = DebugRound(14) + "wait 16\n";

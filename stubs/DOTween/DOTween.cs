@@ -48,6 +48,11 @@ namespace DG.Tweening
             running.Remove(this);
         }
 
+        internal static void Kill(UnityEngine.Object target)
+        {
+            foreach (Tween t in running.FindAll(t => t.target == target)) t.Kill();
+        }
+
         void Step(float deltaTime)
         {
             if (target == null) { Kill(); return; }
@@ -74,6 +79,14 @@ namespace DG.Tweening
             Vector3 from = target.position;
             return new Tween(target, duration, t => target.position = new Vector3(from.x, from.y + (endValue - from.y) * t, from.z));
         }
+
+        public static Tween DOLocalMoveY(this Transform target, float endValue, float duration)
+        {
+            Vector3 from = target.localPosition;
+            return new Tween(target, duration, t => target.localPosition = new Vector3(from.x, from.y + (endValue - from.y) * t, from.z));
+        }
+
+        public static void DOKill(this Transform target) => Tween.Kill(target);
 
         public static Tween DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
