@@ -192,11 +192,9 @@ public class AnalyticsController : Singleton<AnalyticsController>
 
         Debug.Log(evName + " " + newPage + " " + lastPage);
 
-        FirebaseAnalytics.LogEvent(evName, "new_page", newPage);
-        FirebaseAnalytics.LogEvent(evName, "last_page", lastPage);
+        FirebaseAnalytics.LogEvent(evName, new Parameter("new_page", newPage), new Parameter("last_page", lastPage));
 
-        Analytics.CustomEvent(evName, new System.Collections.Generic.Dictionary<string, object> { { "new_page", newPage } });
-        Analytics.CustomEvent(evName, new System.Collections.Generic.Dictionary<string, object> { { "last_page", lastPage } });
+        Analytics.CustomEvent(evName, new System.Collections.Generic.Dictionary<string, object> { { "new_page", newPage }, { "last_page", lastPage } });
     }
 
     public void TrialInOneSession(bool firstLanuch)

@@ -46,7 +46,7 @@ public class CashOutInfo
         JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
         // The time uses hyphens, e.g. 2020-03-05 14-07-09. Parse reads only this exact pattern, so
         // change both places together.
-        jsonObject.AddField(CashOutInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss"));
+        jsonObject.AddField(CashOutInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
         jsonObject.AddField(CashOutInfo.KEY_EMAIL_ADDRESS, this.emailAddress);
         jsonObject.AddField(CashOutInfo.KEY_WALLET_ADDRESS, this.walletAddress);
         jsonObject.AddField(CashOutInfo.KEY_DEVICE_ID, this.deviceID);

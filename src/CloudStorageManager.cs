@@ -256,7 +256,7 @@ public class CloudStorageManager : Singleton<CloudStorageManager>
 		else
 		{
 			Debug.Log("Exception while posting the result object");
-			Debug.Log(string.Format("receieved error {0}", responseObj.Response.HttpStatusCode.ToString()));
+			Debug.Log(string.Format("receieved error {0}", responseObj.Response == null ? responseObj.Exception.Message : responseObj.Response.HttpStatusCode.ToString()));
 		}
 	}
 

@@ -141,7 +141,9 @@ public class CynoraServerController : Singleton<CynoraServerController>
         // Stored before sending, so if the app stops before a response arrives, the next
         // CheckPendingRequest resends it. It is cleared on either outcome.
         GameData.PendingPostCashOut = cashOutInfo.ToJSON().ToString();
-        UnityWebRequest www = UnityWebRequest.Post(serverSettings.postCashOutURL, cashOutInfo.ToJSON().ToString());
+        // Put sends the JSON as it is, where Post would URL-escape it; the method is then POST.
+        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postCashOutURL, cashOutInfo.ToJSON().ToString());
+        www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();
 
@@ -172,7 +174,8 @@ public class CynoraServerController : Singleton<CynoraServerController>
         isTransaction = true;
 
         Debug.Log("Posting Transaction to server..." + transactionInfo.ToJSON().ToString(true));
-        UnityWebRequest www = UnityWebRequest.Post(serverSettings.postTransactionURL, transactionInfo.ToJSON().ToString());
+        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postTransactionURL, transactionInfo.ToJSON().ToString());
+        www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();
 
@@ -197,7 +200,8 @@ public class CynoraServerController : Singleton<CynoraServerController>
     IEnumerator PostUserProfileRoutine(UserProfileInfo userProfileInfo)
     {
         Debug.Log("Posting ProfileInfo to server..." + userProfileInfo.ToJSON().ToString(true));
-        UnityWebRequest www = UnityWebRequest.Post(serverSettings.postUserProfileURL, userProfileInfo.ToJSON().ToString());
+        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postUserProfileURL, userProfileInfo.ToJSON().ToString());
+        www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();
 

@@ -45,8 +45,8 @@ public class GameData
             string PlayerPref_Key = "LastServerTimeCheck";
 
             // Reads only plain PlayerPrefs. The setter writes the same JSON to both the plain and
-            // the encrypted store.
-            return JsonConvert.DeserializeObject<DateTime>(GetPlayerPref_String(PlayerPref_Key, string.Empty, false));
+            // the encrypted store. The empty default, before any set, reads as the default time.
+            return JsonConvert.DeserializeObject<DateTime?>(GetPlayerPref_String(PlayerPref_Key, string.Empty, false)) ?? new DateTime();
         }
         set
         {

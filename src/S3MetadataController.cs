@@ -77,15 +77,17 @@ public class S3MetadataController : Singleton<S3MetadataController>
         SessionNumber = GameData.SessionNumber.ToString();
         Platform = Application.platform.ToString();
 
+        // DownloadString is synchronous, so it runs on a worker thread and Start does not wait for
+        // the reply. On failure IP keeps its previous value and the exception is only logged.
+        System.Threading.Tasks.Task.Run(() => {
         try{
-            // DownloadString is synchronous, so Start waits for the reply. On failure IP keeps its
-            // previous value and the exception is only logged.
             IP = new System.Net.WebClient().DownloadString("http://checkip.amazonaws.com/");
             // Strips tabs and line breaks so only the address text is stored.
             IP = System.Text.RegularExpressions.Regex.Replace(IP, @"\t|\n|\r", "");;
         }catch(Exception e){
             Debug.Log(e);
         }
+        });
         
         
     }

@@ -128,8 +128,8 @@ public class TimeController : Singleton<TimeController>
     {
         TimeSpan timeDifference = CurrentTime - GameData.LastServerTimeCheck;
         // Elapsed seconds divided by recharge time gives energy gained. With 600 s recharge, 1200
-        // s elapsed adds 2. No clamp is applied here.
-        GameData.EnergyNow += (float)timeDifference.TotalSeconds / GameSetting.EnergyRechargeTime;
+        // s elapsed adds 2. The result stays within 0 to 3, also when the clock went back.
+        GameData.EnergyNow = Mathf.Clamp(GameData.EnergyNow + (float)timeDifference.TotalSeconds / GameSetting.EnergyRechargeTime, 0f, 3f);
         GameData.LastServerTimeCheck = CurrentTime;
         OnEnergyChange(GameData.EnergyNow);
     }

@@ -33,7 +33,7 @@ public class TransactionInfo
         JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
         // Must match the ParseExact pattern below. Any other shape throws when the text is read
         // back.
-        jsonObject.AddField(TransactionInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss"));
+        jsonObject.AddField(TransactionInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
         jsonObject.AddField(TransactionInfo.KEY_DEVICE_ID, this.deviceID);
         jsonObject.AddField(TransactionInfo.KEY_LYM_AMOUNT, this.lymAmount);
         return jsonObject;

@@ -32,7 +32,7 @@ public class UserProfileInfo
     {
         JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
         // Keep this pattern identical to the one in Parse, or saved profiles stop parsing.
-        jsonObject.AddField(UserProfileInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss"));
+        jsonObject.AddField(UserProfileInfo.KEY_REQUEST_TIME, this.requestTime.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
         jsonObject.AddField(UserProfileInfo.KEY_DEVICE_ID, this.deviceID);
         jsonObject.AddField(UserProfileInfo.KEY_LYM_AMOUNT, this.lymAmount);
         return jsonObject;

@@ -127,6 +127,11 @@ namespace Tests
 
             SaveEdit.Edit(save, () => GameData.LastServerTimeCheck = DateTime.Now.AddMinutes(-30));
             Assert.Contains("homeViewEnergyCount \"3\"", Screens(Run("wait 6\nscreen\n", save))[0]);
+
+            SaveEdit.Edit(save, () => GameData.LastServerTimeCheck = DateTime.Now.AddMinutes(40));
+            string clockBack = Screens(Run("wait 6\nscreen\n", save))[0];
+            Assert.Contains("homeViewEnergyCount \"0\"", clockBack);
+            Assert.Matches("homeViewEnergyTime \"(10:00|09:5\\d)\"", clockBack);
         }
     }
 }

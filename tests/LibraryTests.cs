@@ -194,6 +194,23 @@ namespace Tests
             Assert.Equal((TimeToSecond, "device-4", 300), (back.requestTime, back.deviceID, back.lymAmount));
             Assert.Equal(7, UserProfileInfo.Parse(text.Replace("300", "7.5")).lymAmount);
         }
+
+        [Fact]
+        public void RecordsKeepGregorianTimesOnABuddhistCalendarCulture()
+        {
+            CultureInfo before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                string cashOut = new CashOutInfo(Time, "kat@example.com", "0xW411E7", "device-1", 1).ToJSON().ToString();
+                string transaction = new TransactionInfo(Time, "device-2", 1).ToJSON().ToString();
+                string profile = new UserProfileInfo(Time, "device-4", 1).ToJSON().ToString();
+                Assert.All(new[] { cashOut, transaction, profile }, text => Assert.Contains("\"RequestTime\":\"2020-03-05 14-07-09\"", text));
+                Assert.Equal(new[] { TimeToSecond, TimeToSecond, TimeToSecond },
+                    new[] { CashOutInfo.Parse(cashOut).requestTime, TransactionInfo.Parse(transaction).requestTime, UserProfileInfo.Parse(profile).requestTime });
+            }
+            finally { CultureInfo.CurrentCulture = before; }
+        }
     }
 
     /// <summary>The 1.2.0 migration against a fresh save folder; "ran" is its first-event flag and its log line.</summary>
@@ -265,6 +282,7 @@ namespace Tests
             GameData.SquatResult = results;
             Assert.Equal(new[] { 2 }, GameData.SquatResult);
 
+            Assert.Equal(new DateTime(), GameData.LastServerTimeCheck);
             var checkedAt = new DateTime(2026, 1, 2, 3, 4, 5);
             GameData.LastServerTimeCheck = checkedAt;
             Assert.Equal(checkedAt, GameData.LastServerTimeCheck);

@@ -34,8 +34,7 @@ namespace Tests
             Assert.DoesNotContain("local_notification_page", plain);
 
             string opened = Run("wait 4\n" + Scripts.Menu + "click menu_bonusCard\nwait 1\nquit\n", save, "--notification");
-            Assert.Contains("analytics: local_notification_page new_page=bonusCard", opened);
-            Assert.Contains("analytics: local_notification_page last_page=walletView", opened);
+            Assert.Contains("analytics: local_notification_page new_page=bonusCard last_page=walletView", opened);
         }
     }
 }

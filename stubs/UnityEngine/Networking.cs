@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's UnityWebRequest (UnityEngine.Networking): real HTTP through
 // HttpClient, the exchange done when it is sent (the servers are on this machine and answer at once),
 // the waiting coroutine resuming on the next frame. A refused connection is a network error; status
-// 400 and up is an HTTP error.
+// 400 and up is an HTTP error. Post URL-escapes its string as a form body, as Unity's does; Put sends
+// its string as it is.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +22,6 @@ namespace UnityEngine.Networking
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
-        readonly string method;
         readonly string body;
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
         Dictionary<string, string> responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -34,6 +34,7 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; }
+        public string method { get; set; }
         public long responseCode { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
@@ -41,7 +42,8 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
-        public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, "POST", postData);
+        public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, "POST", Uri.EscapeDataString(postData));
+        public static UnityWebRequest Put(string uri, string bodyData) => new UnityWebRequest(uri, "PUT", bodyData);
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
 
