@@ -142,7 +142,7 @@ public class CynoraServerController : Singleton<CynoraServerController>
         // CheckPendingRequest resends it. It is cleared on either outcome.
         GameData.PendingPostCashOut = cashOutInfo.ToJSON().ToString();
         // Put sends the JSON as it is, where Post would URL-escape it; the method is then POST.
-        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postCashOutURL, cashOutInfo.ToJSON().ToString());
+        using UnityWebRequest www = UnityWebRequest.Put(serverSettings.postCashOutURL, cashOutInfo.ToJSON().ToString());
         www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();
@@ -174,7 +174,7 @@ public class CynoraServerController : Singleton<CynoraServerController>
         isTransaction = true;
 
         Debug.Log("Posting Transaction to server..." + transactionInfo.ToJSON().ToString(true));
-        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postTransactionURL, transactionInfo.ToJSON().ToString());
+        using UnityWebRequest www = UnityWebRequest.Put(serverSettings.postTransactionURL, transactionInfo.ToJSON().ToString());
         www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();
@@ -200,7 +200,7 @@ public class CynoraServerController : Singleton<CynoraServerController>
     IEnumerator PostUserProfileRoutine(UserProfileInfo userProfileInfo)
     {
         Debug.Log("Posting ProfileInfo to server..." + userProfileInfo.ToJSON().ToString(true));
-        UnityWebRequest www = UnityWebRequest.Put(serverSettings.postUserProfileURL, userProfileInfo.ToJSON().ToString());
+        using UnityWebRequest www = UnityWebRequest.Put(serverSettings.postUserProfileURL, userProfileInfo.ToJSON().ToString());
         www.method = "POST";
         www.SetRequestHeader("content-type", "application/json");
         yield return www.SendWebRequest();

@@ -148,7 +148,7 @@ public class TimeController : Singleton<TimeController>
         {
             foreach (string serverTimeURL in serverTimeURLs)
             {
-                UnityWebRequest www = UnityWebRequest.Get(serverTimeURL);
+                using UnityWebRequest www = UnityWebRequest.Get(serverTimeURL);
                 yield return www.SendWebRequest();
 
                 if (www.isNetworkError || www.isHttpError)
